@@ -161,7 +161,7 @@ namespace AsbSaubReportLas
             var str = "~Version information\r\n" +
                 "VERS.                               2.0 : CWLS LAS  -  VERSION 2.0\r\n" +
                 "WRAP.                               NO  : ONE LINE PER DEPTH STEP\r\n" +
-                "~Well information# MNEM.UNIT         DATA TYPE  INFORMATION\r\n" +
+                "~Well information\r\n# MNEM.UNIT         DATA TYPE  INFORMATION\r\n" +
                 "# ====.================================: ===================\r\n" +
                 HeaderLineFormat("STRT.M", parm.startDepth?.ToString("#0.00"), "Start depth in file") +
                 HeaderLineFormat("STOP.M ", parm.stopDepth?.ToString("#0.00"), "Stop depth in file") +
@@ -317,7 +317,7 @@ namespace AsbSaubReportLas
         {
             // The columns must follow the ~Curve order in WriteHeader. AxialLoad fills both the G
             // and g columns.
-            var str = $" {FitNumber(data.WellDepth)} {FitNumber(data.BitDepth)} {FitNumber(data.Pressure)} {FitNumber(data.AxialLoad)} {FitNumber(data.BlockPosition)} {FitNumber(data.BlockSpeed)} {FitNumber(data.RotorSpeed)} {FitNumber(data.RotorTorque)} {FitNumber(data.AxialLoad)} {FitNumber(data.Mode)}" + "\r\n";
+            var str = $" {FitNumber(data.WellDepth)} {FitNumber(data.BitDepth)} {FitNumber(data.Flow)} {FitNumber(data.Pressure)} {FitNumber(data.AxialLoad)} {FitNumber(data.BlockPosition)} {FitNumber(data.BlockSpeed)} {FitNumber(data.RotorSpeed)} {FitNumber(data.RotorTorque)} {FitNumber(data.AxialLoad)} {FitNumber(data.Mode)}" + "\r\n";
             stream.Write(str);
         }
 

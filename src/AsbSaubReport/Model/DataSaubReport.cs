@@ -16,6 +16,11 @@ namespace AsbSaubReport.Model
         public double? BitDepth { get; set; }
 
         /// <summary>
+        /// Расход
+        /// </summary>
+        public double? Flow { get; set; }
+
+        /// <summary>
         /// Давление
         /// </summary>
         public double? Pressure { get; set; }

@@ -18,13 +18,13 @@ if (args.Length == 0)
 using var json = JsonDocument.Parse(File.ReadAllText(args[0]));
 var well = json.RootElement.GetProperty("Well").Deserialize<WellInfoReport>()!;
 var rows = json.RootElement.GetProperty("Rows").EnumerateArray()
-    .Select(r => (r.GetProperty("Date").GetDateTime(), r.Deserialize<DataSaubReport>()!))
+    .Select(r => (Date: r.GetProperty("Date").GetDateTime(), Row: r.Deserialize<DataSaubReport>()!))
     .ToList();
 
 var generator = new ReprotGeneratorLas(new JsonDataSource(well, rows))
 {
-    Begin = args.Length > 2 ? DateTime.Parse(args[2], CultureInfo.InvariantCulture) : rows[0].Item1,
-    End = args.Length > 3 ? DateTime.Parse(args[3], CultureInfo.InvariantCulture) : rows[^1].Item1,
+    Begin = args.Length > 2 ? DateTime.Parse(args[2], CultureInfo.InvariantCulture) : rows[0].Date,
+    End = args.Length > 3 ? DateTime.Parse(args[3], CultureInfo.InvariantCulture) : rows[^1].Date,
 };
 generator.OnProgress += (_, e) => Console.WriteLine($"{e.Progress,5:0.#}% {e.Operation} {e.CurrentPage}/{e.TotalPages}");
 

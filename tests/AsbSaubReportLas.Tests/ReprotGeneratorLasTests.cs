@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace AsbSaubReportLas.Tests
@@ -15,8 +14,11 @@ namespace AsbSaubReportLas.Tests
 
         private static string[] Lines(string file) => File.ReadAllText(file).Split("\r\n");
 
+        private static string[] Section(string[] lines, string title) =>
+            lines.SkipWhile(l => l != title).Skip(1).TakeWhile(l => !l.StartsWith('~')).Where(l => !l.StartsWith('#')).ToArray();
+
         private static string[] DataLines(string file) =>
-            Lines(file).SkipWhile(l => l != "~ASCII Log Data").Skip(1).Where(l => l.Length > 0).ToArray();
+            Section(Lines(file), "~ASCII Log Data").Where(l => l.Length > 0).ToArray();
 
         private static string HeaderValue(string[] lines, string mnemonic) =>
             lines.Single(l => l.StartsWith(mnemonic + " ")).Split(" : ")[0][mnemonic.Length..].Trim();
@@ -54,8 +56,7 @@ namespace AsbSaubReportLas.Tests
             Assert.Equal("12", HeaderValue(lines, "LOC."));
             Assert.Equal("W-1", HeaderValue(lines, "WELL."));
 
-            var curves = lines.SkipWhile(l => l != "~Curve information").Skip(1)
-                .TakeWhile(l => !l.StartsWith('~')).Count(l => !l.StartsWith('#'));
+            var curves = Section(lines, "~Curve information").Length;
             var rows = DataLines(file).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
             Assert.Equal(new[] { "100.0", "101.2", "102.5", "104.0" }, rows.Select(r => r[0]));
             Assert.All(rows, r => Assert.Equal(curves, r.Length));
@@ -75,8 +76,7 @@ namespace AsbSaubReportLas.Tests
 
             generator.Make(file);
 
-            var well = Lines(file).SkipWhile(l => l != "~Well information").Skip(1)
-                .TakeWhile(l => !l.StartsWith('~')).Where(l => !l.StartsWith('#')).ToArray();
+            var well = Section(Lines(file), "~Well information");
             Assert.Equal(14, well.Length);
             Assert.All(well, l => Assert.Matches(@"^\S+\s+: ", l));
             Assert.EndsWith("~ASCII Log Data\r\n", File.ReadAllText(file));

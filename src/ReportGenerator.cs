@@ -80,15 +80,8 @@ namespace AsbSaubReportLas
 #pragma warning disable IDE0060
         private int CalcPagesCount()
         {
-            var info = dataSource.GetWellInfo();
-            // This converts Begin and End by the well's time zone offset before querying.
-            // MakeParams and WriteData query with the raw Begin and End, so the page count may be
-            // taken over a different window.
-            var begin = Begin.FromTimeZoneOffsetHours(info.TimeZoneOffsetTotalHours);
-            var end = End.FromTimeZoneOffsetHours(info.TimeZoneOffsetTotalHours);
-
-            // количество строк данных
-            var rowSource = dataSource.GetDataSaubItems(begin, end);
+            // количество строк данных, за тот же интервал, что у MakeParams и WriteData
+            var rowSource = dataSource.GetDataSaubItems(Begin, End);
             // This approximates the written row count as the number of distinct whole-metre
             // depths, with null depths counted as 0. It can differ from what WriteData emits,
             // because WriteData applies a strict 1 m gap test.

@@ -83,7 +83,7 @@ namespace AsbSaubReportLas.Tests
         }
 
         [Fact]
-        public void GetPagesCount_CountsWholeMetreDepthsOnceOverTheWellTimeWindow()
+        public void GetPagesCount_CountsWholeMetreDepthsOnceOverTheReportWindow()
         {
             var source = new MemoryDataSource
             {
@@ -97,8 +97,7 @@ namespace AsbSaubReportLas.Tests
             Assert.Equal(22, generator.GetPagesCount());
             Assert.Equal(22, generator.GetPagesCount());
             var query = Assert.Single(source.Queries);
-            Assert.Equal((begin.AddHours(-5), begin.AddHours(7)), query);
-            Assert.Equal(DateTimeKind.Utc, query.Begin.Kind);
+            Assert.Equal((begin, begin.AddHours(12)), query);
 
             var preset = new ReprotGeneratorLas(source);
             preset.ProgressEventArgs.TotalPages = 7;

@@ -156,9 +156,9 @@ namespace AsbSaubReportLas
                 "WRAP.                               NO  : ONE LINE PER DEPTH STEP\r\n" +
                 "~Well information\r\n# MNEM.UNIT         DATA TYPE  INFORMATION\r\n" +
                 "# ====.================================: ===================\r\n" +
-                HeaderLineFormat("STRT.M", parm.startDepth?.ToString("#0.00"), "Start depth in file") +
-                HeaderLineFormat("STOP.M ", parm.stopDepth?.ToString("#0.00"), "Stop depth in file") +
-                HeaderLineFormat("STEP.M", parm.depthIncrement?.ToString("#0.00"), "Depth increment") +
+                HeaderLineFormat("STRT.M", parm.startDepth?.ToString("#0.00", CultureInfo.InvariantCulture), "Start depth in file") +
+                HeaderLineFormat("STOP.M ", parm.stopDepth?.ToString("#0.00", CultureInfo.InvariantCulture), "Stop depth in file") +
+                HeaderLineFormat("STEP.M", parm.depthIncrement?.ToString("#0.00", CultureInfo.InvariantCulture), "Depth increment") +
                 HeaderLineFormat("NULL.", parm.nullValues, "Null values") +
                 HeaderLineFormat("API.", parm.apiNumber, "API NUMBER") +
                 HeaderLineFormat("CNTY.", parm.county, "COUNTY") +

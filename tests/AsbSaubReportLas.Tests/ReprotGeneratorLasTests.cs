@@ -140,6 +140,7 @@ namespace AsbSaubReportLas.Tests
                 CultureInfo.CurrentCulture = previous;
             }
 
+            Assert.Equal("5.00", HeaderValue(Lines(file), "STRT.M"));
             Assert.Equal("    5.0 1.2E+6 12345.7   0.05   -5.5 -12E+3 -32768 -32768 -32768   -5.5 -32768", Assert.Single(DataLines(file)));
         }
     }

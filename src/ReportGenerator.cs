@@ -77,7 +77,6 @@ namespace AsbSaubReportLas
         /// Рассчитывает количество страниц
         /// </summary>
         /// <returns></returns>
-#pragma warning disable IDE0060
         private int CalcPagesCount()
         {
             // количество строк данных, за тот же интервал, что у MakeParams и WriteData
@@ -91,7 +90,6 @@ namespace AsbSaubReportLas
             // gives 1 + ceil((1000 + 42) / 50) = 1 + 21 = 22 pages.
             return 1 + (int)Math.Ceiling((1.0 * rowsCount + headerLinesCount) / linesPerPage);
         }
-#pragma warning restore IDE0060
 
         /// <inheritdoc/>
         [SuppressMessage("Design", "CA1031:Do not catch general exception types", Justification = "Предотвращение неконтролируемого вывода исключений в переменную ответа")]
@@ -402,9 +400,7 @@ namespace AsbSaubReportLas
         /// </summary>
         /// <param name="operation"></param>
         /// <param name="progress"></param>
-#pragma warning disable IDE0060 // Удалите неиспользуемый параметр
         private void OnProgressInvoke(string? operation = null, float progress = float.NaN)
-#pragma warning restore IDE0060 // Удалите неиспользуемый параметр
         {
             if (!string.IsNullOrEmpty(operation))
             {

@@ -105,7 +105,7 @@ namespace AsbSaubReportLas
         /// <inheritdoc/>
         public void Make(string fileName)
         {
-            var total = GetPagesCount();
+            GetPagesCount();
 
             var dir = Path.GetDirectoryName(fileName);
 
@@ -149,7 +149,7 @@ namespace AsbSaubReportLas
         {
             var parm = MakeParams();
 
-            var str = "~Version information\r\n" +
+            stream.Write("~Version information\r\n" +
                 "VERS.                               2.0 : CWLS LAS  -  VERSION 2.0\r\n" +
                 "WRAP.                               NO  : ONE LINE PER DEPTH STEP\r\n" +
                 "~Well information\r\n# MNEM.UNIT         DATA TYPE  INFORMATION\r\n" +
@@ -187,8 +187,7 @@ namespace AsbSaubReportLas
                 "~Other information block\r\n" +
                 "# ------------------- REMARKS AREA ------------------------\r\n" +
                 "# ==========================================================\r\n" +
-                "~ASCII Log Data\r\n";
-            stream.Write(str);
+                "~ASCII Log Data\r\n");
         }
 
         /// <summary>
@@ -308,8 +307,7 @@ namespace AsbSaubReportLas
         {
             // The columns must follow the ~Curve order in WriteHeader. AxialLoad fills both the G
             // and g columns.
-            var str = $" {FitNumber(data.WellDepth)} {FitNumber(data.BitDepth)} {FitNumber(data.Flow)} {FitNumber(data.Pressure)} {FitNumber(data.AxialLoad)} {FitNumber(data.BlockPosition)} {FitNumber(data.BlockSpeed)} {FitNumber(data.RotorSpeed)} {FitNumber(data.RotorTorque)} {FitNumber(data.AxialLoad)} {FitNumber(data.Mode)}" + "\r\n";
-            stream.Write(str);
+            stream.Write($" {FitNumber(data.WellDepth)} {FitNumber(data.BitDepth)} {FitNumber(data.Flow)} {FitNumber(data.Pressure)} {FitNumber(data.AxialLoad)} {FitNumber(data.BlockPosition)} {FitNumber(data.BlockSpeed)} {FitNumber(data.RotorSpeed)} {FitNumber(data.RotorTorque)} {FitNumber(data.AxialLoad)} {FitNumber(data.Mode)}\r\n");
         }
 
         /// <summary>
@@ -388,11 +386,9 @@ namespace AsbSaubReportLas
             }
 
 
-            var str = value.ToString(
+            return value.ToString(
                 format,
                 CultureInfo.InvariantCulture).PadLeft(6, ' ');
-
-            return str;
         }
 
         /// <summary>

@@ -196,7 +196,7 @@ namespace AsbSaubReportLas
         /// <returns></returns>
         private TitleParams MakeParams()
         {
-            TitleParams x = new();
+            TitleParams titleParams = new();
 
             // количество строк данных
             var data = dataSource.GetDataSaubItems(Begin, End);
@@ -205,29 +205,29 @@ namespace AsbSaubReportLas
             {
                 // With no data every header value stays null or default, so HeaderLineFormat pads
                 // it to blanks.
-                return x;
+                return titleParams;
             }
 
             // This assumes the source is already ordered by depth. Start and stop are taken from
             // the first and last rows in source order, not from the minimum and maximum.
-            x.startDepth = data.Take(1).ToList().FirstOrDefault()?.WellDepth;
-            x.stopDepth = data.Skip(totalRows - 1).ToList().LastOrDefault()?.WellDepth;
+            titleParams.startDepth = data.Take(1).ToList().FirstOrDefault()?.WellDepth;
+            titleParams.stopDepth = data.Skip(totalRows - 1).ToList().LastOrDefault()?.WellDepth;
             // The CNTY field carries the raw row count here.
-            x.county = totalRows.ToString();
+            titleParams.county = totalRows.ToString();
             // The step is the average spacing over all rows, not per written line. Example: depths
             // 100 to 600 over 1000 rows give 0.5.
-            x.depthIncrement = (x.stopDepth - x.startDepth) / totalRows;
-            x.nullValues = "-32768";
+            titleParams.depthIncrement = (titleParams.stopDepth - titleParams.startDepth) / totalRows;
+            titleParams.nullValues = "-32768";
 
-            x.company = info.Customer;
-            x.country = "Россия";
-            x.logDate = DateTime.Now;
-            x.field = info.Deposit;
-            x.location = info.Cluster;
-            x.serviceCompany = "";
-            x.well = info.Well;
+            titleParams.company = info.Customer;
+            titleParams.country = "Россия";
+            titleParams.logDate = DateTime.Now;
+            titleParams.field = info.Deposit;
+            titleParams.location = info.Cluster;
+            titleParams.serviceCompany = "";
+            titleParams.well = info.Well;
 
-            return x;
+            return titleParams;
         }
 
         /// <summary>

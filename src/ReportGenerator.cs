@@ -414,7 +414,7 @@ namespace AsbSaubReportLas
         }
 
         /// <summary>
-        /// Внышнее уведомление о прогрессе, обновлен счетчик страниц
+        /// Внешнее уведомление о прогрессе, обновлен счетчик страниц
         /// </summary>
         /// <param name="currentPage"></param>
         private void PagesCountUpdated(int currentPage)
